@@ -74,7 +74,7 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
                 {
                     // -E keeps the identity values from the file, so rows come back with the same
                     // keys they were exported with.
-                    swImport.WriteLine("bcp \"" + db.Name + "." + tbl + "\" in \"" + tbl + ".txt\"-E -S" + db.Parent.Name + " -Usa -P@ -n");
+                    swImport.WriteLine("bcp \"" + db.Name + "." + tbl + "\" in \"" + tbl + ".txt\" -E -S" + db.Parent.Name + " -Usa -P@ -n");
                 }
             }
             swImport.Close();
