@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Forms;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 using Xunit;
@@ -163,6 +164,37 @@ namespace BellaNor.Tools.MigrateDataFilesScripts.Tests
                 "EXEC sp_executesql N'CREATE FUNCTION [dbo].[fnOrderTotal](@Qty int, @Price money) RETURNS money AS BEGIN RETURN @Qty * @Price END'"
             }, Shop.Lines("Create.sql"));
             Assert.Equal(new[] { "User Defined Function:fnSecret" }, Shop.Lines("ErrorsCreate.txt"));
+        }
+    }
+
+    public class ApplicationWindowTests
+    {
+        [Fact]
+        public void ListsForcedMessagesUnlessDetailsAreShown()
+        {
+            Shop.Open();
+            using (ApplicationWindow window = new ApplicationWindow())
+            {
+                window.Show();
+                ListBox messages = (ListBox)window.Controls["lstMessages"];
+                Button createScripts = (Button)window.Controls["btnCreateScripts"];
+                window.Controls["txtServer"].Text = "localhost";
+                window.Controls["txtDatabase"].Text = "Nope";
+
+                createScripts.PerformClick();
+                Assert.Equal("Database Nope not found on localhost", Assert.Single(messages.Items));
+                Assert.False(Directory.Exists("Scripts"));
+
+                window.Controls["txtDatabase"].Text = "Shop";
+                createScripts.PerformClick();
+                Assert.True(messages.Items.Contains("Drop FKs"));
+                Assert.False(messages.Items.Contains("Drop FK_Orders_Customer"));
+
+                ((CheckBox)window.Controls["chkShowDetails"]).Checked = true;
+                createScripts.PerformClick();
+                Assert.True(messages.Items.Contains("Drop FK_Orders_Customer"));
+                Assert.True(File.Exists(Path.Combine("Scripts", "Create.sql")));
+            }
         }
     }
 }
