@@ -158,9 +158,10 @@ namespace Microsoft.SqlServer.Management.Smo
             BinaryWriter writer = new BinaryWriter(buffer);
             Table tbl = null;
             Match match = CountQuery.Match(sql);
-            if (match.Success && databases[Unquote(match.Groups[1])] != null)
+            Database db = match.Success ? databases[Unquote(match.Groups[1])] : null;
+            if (db != null)
             {
-                tbl = databases[Unquote(match.Groups[1])].FindTable(Unquote(match.Groups[2]), Unquote(match.Groups[3]));
+                tbl = db.FindTable(Unquote(match.Groups[2]), Unquote(match.Groups[3]));
             }
             if (tbl == null)
             {
