@@ -58,7 +58,7 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
                         skippedTables.Add(tbl.ToString(), tbl.ToString());
                     }
                     else
-                        swExport.WriteLine("bcp \"" + db.Name + "." + tbl + "\" out \"" + tbl + ".txt\" -S"+db.Parent.Name+" -Usa -P@ -n");
+                        swExport.WriteLine("bcp \"" + db.Name + "." + tbl + "\" out \"" + tbl + ".txt\" -S"+db.Parent.Name+" -U" + db.Parent.ConnectionContext.Login + " -n");
                 }
             }
             swExport.Close();
@@ -74,7 +74,7 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
                 {
                     // -E keeps the identity values from the file, so rows come back with the same
                     // keys they were exported with.
-                    swImport.WriteLine("bcp \"" + db.Name + "." + tbl + "\" in \"" + tbl + ".txt\" -E -S" + db.Parent.Name + " -Usa -P@ -n");
+                    swImport.WriteLine("bcp \"" + db.Name + "." + tbl + "\" in \"" + tbl + ".txt\" -E -S" + db.Parent.Name + " -U" + db.Parent.ConnectionContext.Login + " -n");
                 }
             }
             swImport.Close();
@@ -91,17 +91,18 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
             StreamWriter sw = GetStreamWriter("Create.sql");
             StreamWriter swErrors = GetStreamWriter("ErrorsCreate.txt");
 
-            // The create order is the reverse of the drop order: primary keys and indexes before
-            // foreign keys, which need a referenced key to exist. Computed columns come before
-            // checks and defaults, which may refer to them.
-            CreatePKs(db, feedback, sw);
-            CreateIndexes(db, feedback, sw);
-            CreateFKs(db, feedback, sw);
-            CreateComputedColumns(db, feedback, sw);
-            CreateConstraints(db, feedback, sw);
+            // Functions come first, since computed columns, checks and defaults may call them, and
+            // computed columns before primary keys and indexes, which may be built on them. Then
+            // primary keys and indexes before foreign keys, which need a referenced key to exist.
+            // Computed columns come before checks and defaults, which may refer to them.
             // UDF scripting errors are written to ErrorsCreate.txt instead of stopping the run, so
             // the other sections of Create.sql are still produced.
             CreateUDF(db, feedback, sw, swErrors);
+            CreateComputedColumns(db, feedback, sw);
+            CreatePKs(db, feedback, sw);
+            CreateIndexes(db, feedback, sw);
+            CreateFKs(db, feedback, sw);
+            CreateConstraints(db, feedback, sw);
 
             swErrors.Close();
             sw.Close();
@@ -683,7 +684,7 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
                                     string constraint = "[DF_" + Guid.NewGuid().ToString() + "]";
                                     sw.WriteLine("ALTER TABLE " + tbl.ToString() + " ADD CONSTRAINT " + constraint + " DEFAULT '' FOR [" + col.Name + "]");
                                     sw.WriteLine("GO");
-                                    sw.WriteLine("ALTER TABLE " + tbl.ToString() + " ALTER COLUMN [" + col.Name + "] " + type + (length != -1 ? "(" + col.DataType.MaximumLength + ")" : "") + " NOT NULL ");
+                                    sw.WriteLine("ALTER TABLE " + tbl.ToString() + " ALTER COLUMN [" + col.Name + "] " + type + (length != -1 ? "(" + col.DataType.MaximumLength + ")" : "") + " COLLATE " + newCollation + " NOT NULL ");
                                     sw.WriteLine("GO");
                                     sw.WriteLine("ALTER TABLE " + tbl.ToString() + " DROP CONSTRAINT " + constraint);
                                     sw.WriteLine("GO");

@@ -27,6 +27,11 @@ namespace Microsoft.SqlServer.Management.Common
             this.password = password;
         }
 
+        public string Login
+        {
+            get { return login; }
+        }
+
         public string ConnectionString
         {
             get

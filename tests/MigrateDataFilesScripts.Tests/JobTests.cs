@@ -23,7 +23,7 @@ namespace BellaNor.Tools.MigrateDataFilesScripts.Tests
             Directory.CreateDirectory(dir);
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "localhost.xml"), Path.Combine(dir, "localhost.xml"));
             Directory.SetCurrentDirectory(dir);
-            return new Server(new ServerConnection("localhost", "sa", "secret")).Databases["Shop"];
+            return new Server(new ServerConnection("localhost", "migrator", "secret")).Databases["Shop"];
         }
 
         /// <summary>
@@ -56,13 +56,13 @@ namespace BellaNor.Tools.MigrateDataFilesScripts.Tests
 
             Assert.Equal(new[]
             {
-                "bcp \"Shop.[dbo].[Customer]\" out \"[dbo].[Customer].txt\" -Slocalhost -Usa -P@ -n",
-                "bcp \"Shop.[dbo].[Orders]\" out \"[dbo].[Orders].txt\" -Slocalhost -Usa -P@ -n"
+                "bcp \"Shop.[dbo].[Customer]\" out \"[dbo].[Customer].txt\" -Slocalhost -Umigrator -n",
+                "bcp \"Shop.[dbo].[Orders]\" out \"[dbo].[Orders].txt\" -Slocalhost -Umigrator -n"
             }, Shop.Lines("Export.bat"));
             Assert.Equal(new[]
             {
-                "bcp \"Shop.[dbo].[Customer]\" in \"[dbo].[Customer].txt\" -E -Slocalhost -Usa -P@ -n",
-                "bcp \"Shop.[dbo].[Orders]\" in \"[dbo].[Orders].txt\" -E -Slocalhost -Usa -P@ -n"
+                "bcp \"Shop.[dbo].[Customer]\" in \"[dbo].[Customer].txt\" -E -Slocalhost -Umigrator -n",
+                "bcp \"Shop.[dbo].[Orders]\" in \"[dbo].[Orders].txt\" -E -Slocalhost -Umigrator -n"
             }, Shop.Lines("Import.bat"));
         }
 
@@ -96,12 +96,12 @@ namespace BellaNor.Tools.MigrateDataFilesScripts.Tests
                 "ALTER TABLE [dbo].[Orders] ALTER COLUMN [Status] VARCHAR(MAX) COLLATE Latin1_General_CI_AS ",
                 "ALTER TABLE [dbo].[Orders] ALTER COLUMN [Remark] NVARCHAR(MAX) COLLATE Latin1_General_CI_AS ",
                 "ALTER TABLE [dbo].[Orders] ALTER COLUMN [Memo] NTEXT COLLATE Latin1_General_CI_AS "
-            }, alter.FindAll(line => line.Contains(" COLLATE ")));
+            }, alter.FindAll(line => line.EndsWith(" COLLATE Latin1_General_CI_AS ")));
             // A non-nullable column gets a temporary default, NOT NULL again, and the default dropped.
             int code = alter.IndexOf("ALTER TABLE [dbo].[Customer] ALTER COLUMN [Code] CHAR(10) COLLATE Latin1_General_CI_AS ");
             string constraint = alter[code + 1].Substring(alter[code + 1].IndexOf("[DF_"), 41);
             Assert.Equal("ALTER TABLE [dbo].[Customer] ADD CONSTRAINT " + constraint + " DEFAULT '' FOR [Code]", alter[code + 1]);
-            Assert.Equal("ALTER TABLE [dbo].[Customer] ALTER COLUMN [Code] CHAR(10) NOT NULL ", alter[code + 2]);
+            Assert.Equal("ALTER TABLE [dbo].[Customer] ALTER COLUMN [Code] CHAR(10) COLLATE Latin1_General_CI_AS NOT NULL ", alter[code + 2]);
             Assert.Equal("ALTER TABLE [dbo].[Customer] DROP CONSTRAINT " + constraint, alter[code + 3]);
             Assert.Equal(8 + 3 * 3, alter.Count);
 
@@ -112,6 +112,7 @@ namespace BellaNor.Tools.MigrateDataFilesScripts.Tests
                 "--Drop Indexes",
                 "ALTER TABLE [dbo].[Customer] DROP CONSTRAINT [UQ_Customer_Code]",
                 "DROP INDEX [IX_Orders_CustomerId] ON [dbo].[Orders]",
+                "DROP INDEX [IX_Orders_Total] ON [dbo].[Orders]",
                 "--Drop PKs",
                 "ALTER TABLE [dbo].[Customer] DROP CONSTRAINT [PK_Customer]",
                 "ALTER TABLE [dbo].[Orders] DROP CONSTRAINT [PK_Orders]",
@@ -144,24 +145,25 @@ namespace BellaNor.Tools.MigrateDataFilesScripts.Tests
 
             Assert.Equal(new[]
             {
+                "--Create UDF",
+                "/****** Object:  UserDefinedFunction [dbo].[fnOrderTotal] ******/",
+                "IF OBJECT_ID(N'[dbo].[fnOrderTotal]') IS NULL",
+                "EXEC sp_executesql N'CREATE FUNCTION [dbo].[fnOrderTotal](@Qty int, @Price money) RETURNS money AS BEGIN RETURN @Qty * @Price END'",
+                "--Create ComputedColumns",
+                "ALTER TABLE [dbo].[Orders] ADD [Total] AS ([dbo].[fnOrderTotal]([Qty],[Price]))",
                 "--Create PKs",
                 "ALTER TABLE [dbo].[Customer] ADD CONSTRAINT [PK_Customer] PRIMARY KEY ([Id])",
                 "ALTER TABLE [dbo].[Orders] ADD CONSTRAINT [PK_Orders] PRIMARY KEY ([Id])",
                 "--Create Indexes",
                 "ALTER TABLE [dbo].[Customer] ADD CONSTRAINT [UQ_Customer_Code] UNIQUE ([Code])",
                 "CREATE INDEX [IX_Orders_CustomerId] ON [dbo].[Orders] ([CustomerId])",
+                "CREATE INDEX [IX_Orders_Total] ON [dbo].[Orders] ([Total])",
                 "--Create FKs",
                 "ALTER TABLE [dbo].[Orders] WITH NOCHECK ADD CONSTRAINT [FK_Orders_Customer] FOREIGN KEY ([CustomerId]) REFERENCES [dbo].[Customer] ([Id])",
-                "--Create ComputedColumns",
-                "ALTER TABLE [dbo].[Orders] ADD [Total] AS ([Qty]*[Price])",
                 "--Create Checks and Defaults",
                 "ALTER TABLE [dbo].[Customer] ADD CONSTRAINT [DF_Customer_Created] DEFAULT (getdate()) FOR [Created]",
                 "ALTER TABLE [dbo].[Orders] WITH NOCHECK ADD CONSTRAINT [CK_Orders_Qty] CHECK ([Qty]>(0))",
-                "ALTER TABLE [dbo].[Orders] ADD CONSTRAINT [DF_Orders_Status] DEFAULT ('new') FOR [Status]",
-                "--Create UDF",
-                "/****** Object:  UserDefinedFunction [dbo].[fnOrderTotal] ******/",
-                "IF OBJECT_ID(N'[dbo].[fnOrderTotal]') IS NULL",
-                "EXEC sp_executesql N'CREATE FUNCTION [dbo].[fnOrderTotal](@Qty int, @Price money) RETURNS money AS BEGIN RETURN @Qty * @Price END'"
+                "ALTER TABLE [dbo].[Orders] ADD CONSTRAINT [DF_Orders_Status] DEFAULT ('new') FOR [Status]"
             }, Shop.Lines("Create.sql"));
             Assert.Equal(new[] { "User Defined Function:fnSecret" }, Shop.Lines("ErrorsCreate.txt"));
         }
