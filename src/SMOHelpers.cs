@@ -140,11 +140,11 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
                         obj[0] = chk;
                         // One object can produce more than one batch, so a GO is written after
                         // each one.
-                        StringCollection col = scripter.Script(obj);
-                        for (int i = 0; i < col.Count;i++ )
+                        StringCollection strScript = scripter.Script(obj);
+                        for (int i = 0; i < strScript.Count;i++ )
                         {
                             feedback("Create " + chk.Name, false);
-                            sw.WriteLine(col[i]);
+                            sw.WriteLine(strScript[i]);
                             sw.WriteLine("GO");
 
                         }
@@ -270,7 +270,7 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
 
         }
 
-        private static void CreateUDF(Database db, Feedback feedback, StreamWriter sw,StreamWriter se)
+        private static void CreateUDF(Database db, Feedback feedback, StreamWriter sw,StreamWriter swErrors)
         {
             Scripter scripter = new Scripter(db.Parent);
             SqlSmoObject[] obj = new SqlSmoObject[1];
@@ -301,7 +301,7 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
                     }
                     catch (Exception ex)
                     {
-                        se.WriteLine("User Defined Function:" + udf.Name);
+                        swErrors.WriteLine("User Defined Function:" + udf.Name);
                         // Only the function name is logged; the exception text itself is thrown
                         // away.
                         ex.ToString();
@@ -418,11 +418,11 @@ namespace BellaNor.Tools.MigrateDataFilesScripts
                     foreach (Check chk in tbl.Checks)
                     {
                         obj[0] = chk;
-                        StringCollection col = scripter.Script(obj);
-                        for (int i = 0; i < col.Count; i++)
+                        StringCollection strScript = scripter.Script(obj);
+                        for (int i = 0; i < strScript.Count; i++)
                         {
                             feedback("Drop " + chk.Name, false);
-                            sw.WriteLine(col[i]);
+                            sw.WriteLine(strScript[i]);
                             sw.WriteLine("GO");
 
                         }
